@@ -1,6 +1,7 @@
 // A stand-in for the Unity engine, which is not rebuilt: the scene, the frame loop and coroutines.
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -69,7 +70,7 @@ namespace UnityEngine
             {
                 if (go.activeSelf)
                 {
-                    behaviours.AddRange(go.components.FindAll(c => c is MonoBehaviour).ConvertAll(c => (MonoBehaviour)c));
+                    behaviours.AddRange(go.components.OfType<MonoBehaviour>());
                 }
             }
             return behaviours;
