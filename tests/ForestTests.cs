@@ -46,8 +46,7 @@ public class ForestTests
     {
         ExampleScene scene = Scene.Started();
         ForestDataGenerator forest = scene.forest;
-        // The first step's new trees stand after the start's patch.
-        List<TreeIndexes> patch = forest.burningIndexes.Take(forest.burningIndexes.Count - forest.burningCountHistory[0]).ToList();
+        List<TreeIndexes> patch = Scene.StartPatch(forest);
         // Starts are sampled on every tenth row and column: one such cell is in the 5 x 5 patch.
         TreeIndexes start = patch.Single(t => t.i % 10 == 0 && t.j % 10 == 0);
 
@@ -62,7 +61,7 @@ public class ForestTests
         scene.forest.initiateFireAtRandom = true;
         Engine.Step(0.1f);
         ForestDataGenerator forest = scene.forest;
-        List<TreeIndexes> patch = forest.burningIndexes.Take(forest.burningIndexes.Count - forest.burningCountHistory[0]).ToList();
+        List<TreeIndexes> patch = Scene.StartPatch(forest);
 
         Assert.Equal(scene.sceneManager.fireSize, patch.Count);
         Assert.True(Scene.DistanceToCity(scene, forest.forestArray[patch[0].i, patch[0].j]) > 300);

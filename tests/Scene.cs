@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -27,6 +28,12 @@ static class Scene
     public static T Private<T>(object owner, string field)
     {
         return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+    }
+
+    /// <summary>The start's burning patch: after the first step, its new trees stand behind it.</summary>
+    public static List<TreeIndexes> StartPatch(ForestDataGenerator forest)
+    {
+        return forest.burningIndexes.Take(forest.burningIndexes.Count - forest.burningCountHistory[0]).ToList();
     }
 
     public static int Count(ForestDataGenerator forest, TreeState state)
