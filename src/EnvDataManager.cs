@@ -166,9 +166,10 @@ public class EnvDataManager : MonoBehaviour
     }
     public void DrawDataMap(GameObject dataMesh, float[,] heightMap, Gradient gradient, float[,] fallOffMap)
     {
-        // A new texture is built every frame while an overlay is shown. The height map and the
-        // falloff map must have the same dimensions.
+        // A new texture is built every frame while an overlay is shown, and the previous one is
+        // destroyed. The height map and the falloff map must have the same dimensions.
         Texture2D texture = TextureGenerator.TextureFromHeightMap(heightMap, gradient, fallOffMap);
+        Destroy(dataMesh.GetComponent<Renderer>().material.mainTexture);
         dataMesh.GetComponent<Renderer>().material.mainTexture = texture;
     }
 

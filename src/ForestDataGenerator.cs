@@ -184,6 +184,7 @@ public class ForestDataGenerator : MonoBehaviour
         {
             forestArray[burningIndexes[i].i, burningIndexes[i].j].state = TreeState.burning;
         }
+        burningCountHistory.Add(burningIndexes.Count);
 
         //mark original
         CastRayN(startI, startJ, Color.blue, 2);
@@ -245,6 +246,7 @@ public class ForestDataGenerator : MonoBehaviour
         {
             forestArray[burningIndexes[i].i, burningIndexes[i].j].state = TreeState.burning;
         }
+        burningCountHistory.Add(burningIndexes.Count);
 
         //mark original
         CastRayN(startI, startJ, Color.blue, 2);
@@ -326,12 +328,12 @@ public class ForestDataGenerator : MonoBehaviour
 
         Queue<(int ci, int cj)> queue = new Queue<(int ci, int cj)>();
         queue.Enqueue((ci, cj));
+        HashSet<(int ci, int cj)> queued = new HashSet<(int ci, int cj)> { (ci, cj) };
 
         (int ci, int cj)[] directions = { (0, 1), (0, -1), (1, 0), (-1, 0) };
 
-        // This is a breadth-first search outward from the centre cell. Checking only the queue
-        // does not stop cells that were already visited from being queued again. If no tree
-        // matches and no limit is hit, the search never returns.
+        // This is a breadth-first search outward from the centre cell that queues each cell once.
+        // If no tree matches and no limit is hit, the queue empties and Dequeue throws.
         while (true)
         {
             (int ci, int cj) item = queue.Dequeue();
@@ -356,7 +358,7 @@ public class ForestDataGenerator : MonoBehaviour
 
                 if (ii >= 0 && ii < treeCountX && jj >= 0 && jj < treeCountY)
                 {
-                    if (!queue.Contains((ii, jj)))
+                    if (queued.Add((ii, jj)))
                     {
                         queue.Enqueue((ii, jj));
                     }
@@ -514,6 +516,11 @@ public class ForestDataGenerator : MonoBehaviour
         // counted twice.
         for (int i = 0; i < burningIndexes.Count; i++)
         {
+            // Wetted and burnt-down trees stay in the list but no longer spread the fire.
+            if (forestArray[burningIndexes[i].i, burningIndexes[i].j].state != TreeState.burning)
+            {
+                continue;
+            }
             List<TreeIndexes> tis = BurnNNeighbourIndexes(2, burningIndexes[i].i, burningIndexes[i].j, false);
 
             for (int j = 0; j < tis.Count; j++)
@@ -526,10 +533,18 @@ public class ForestDataGenerator : MonoBehaviour
 
         // Records how many trees caught fire in this step.
         burningCountHistory.Add(currentlyBurning.Count - burningIndexes.Count);
-        // The list keeps only the last 10 steps. Trees that ignited 10 steps ago are at the front
-        // of the list, so dropping that many entries retires the oldest ones.
+        // The list keeps only the last 10 steps, the start's patch counting as the first. Trees
+        // that ignited 10 steps ago are at the front of the list, so dropping that many entries
+        // retires the oldest ones; those still burning have burnt down.
         if (burningCountHistory.Count > 10)
         {
+            for (int i = 0; i < burningCountHistory[0]; i++)
+            {
+                if (forestArray[currentlyBurning[i].i, currentlyBurning[i].j].state == TreeState.burning)
+                {
+                    forestArray[currentlyBurning[i].i, currentlyBurning[i].j].state = TreeState.dead;
+                }
+            }
             currentlyBurning.RemoveRange(0, burningCountHistory[0]);
             burningCountHistory.RemoveAt(0);
         }
@@ -576,14 +591,14 @@ public class ForestDataGenerator : MonoBehaviour
         for (int i = 0; i < burningIndexes.Count; i++)
         {
             //colour closer to black
-            if (burningIndexes[i].newState != TreeState.wet)
+            if (forestArray[burningIndexes[i].i, burningIndexes[i].j].state != TreeState.wet)
             {
                 // Entries in roughly the first 20 percent of the previous list are marked dead.
                 float p = Remap(i, 0, burningIndexes.Count, 0, 1);
                 float pp = Mathf.Clamp01(p - 0.5f);
                 if (p < 0.2f && pp < 0.2f)
                 {
-                    forestArray[currentlyBurning[i].i, currentlyBurning[i].j].state = TreeState.dead;
+                    forestArray[burningIndexes[i].i, burningIndexes[i].j].state = TreeState.dead;
                 }
             }
         }
@@ -598,9 +613,9 @@ public class ForestDataGenerator : MonoBehaviour
 
 
 
-        // Dividing by the time scale keeps the delay at one real second, so when training speeds
-        // up time, the steps per second stay the same.
-        yield return new WaitForSeconds(1f / Time.timeScale);
+        // One step a second of game time, so when training speeds up time, the fire speeds up with
+        // it.
+        yield return new WaitForSeconds(1f);
 
         burnCoroutineRunning = false;
     }
@@ -611,6 +626,7 @@ public class ForestDataGenerator : MonoBehaviour
 
         Queue<(int ci, int cj)> queue = new Queue<(int ci, int cj)>();
         queue.Enqueue((i, j));
+        HashSet<(int ci, int cj)> queued = new HashSet<(int ci, int cj)> { (i, j) };
 
         (int ci, int cj)[] directions = { (0, 1), (0, -1), (1, 0), (-1, 0) };
 
@@ -638,7 +654,7 @@ public class ForestDataGenerator : MonoBehaviour
 
                 if (ii >= 0 && ii < treeCountX && jj >= 0 && jj < treeCountY)
                 {
-                    if (!queue.Contains((ii, jj)))
+                    if (queued.Add((ii, jj)))
                     {
                         queue.Enqueue((ii, jj));
                     }

@@ -63,7 +63,7 @@ public class ForestTests
         ForestDataGenerator forest = scene.forest;
         List<TreeIndexes> patch = Scene.StartPatch(forest);
 
-        Assert.Equal(scene.sceneManager.fireSize, patch.Count);
+        Assert.Equal(scene.sceneManager.fireSize, patch.Select(t => (t.i, t.j)).Distinct().Count());
         Assert.True(Scene.DistanceToCity(scene, forest.forestArray[patch[0].i, patch[0].j]) > 300);
     }
 
@@ -92,6 +92,26 @@ public class ForestTests
         Assert.False(sinking);
         Assert.True(smoke.First());
         Assert.True(scene.forest.burningCountHistory.Count <= 10);
+        Assert.Equal(scene.forest.burningCountHistory.Sum(), scene.forest.burningIndexes.Count);
+
+        // A step a game second, whatever the time scale: 40 frames of 0.1 game seconds.
+        Time.timeScale = 4;
+        int steps = 0;
+        for (int frame = 0; frame < 40; frame++)
+        {
+            List<TreeIndexes> list = scene.forest.burningIndexes;
+            Engine.Step(0.025f);
+            steps += list == scene.forest.burningIndexes ? 0 : 1;
+        }
+        Assert.InRange(steps, 3, 4);
+
+        // Burnt out, the fire leaves no tree burning.
+        for (int second = 0; second < 2000 && scene.forest.burning; second++)
+        {
+            Engine.Step(1f);
+        }
+        Assert.False(scene.forest.burning);
+        Assert.Equal(0, Scene.Count(scene.forest, TreeState.burning));
     }
 
     [Fact]
@@ -129,6 +149,16 @@ public class ForestTests
         }
         Assert.True(putOut > 0);
         Assert.Equal(new[] { saved, putOut }, counts);
+
+        // Put out, a tree spreads no more: the next step lights only trees near one still burning.
+        List<TreeData> stillBurning = forest.forestArray.Cast<TreeData>().Where(t => t.state == TreeState.burning).ToList();
+        List<TreeIndexes> list = forest.burningIndexes;
+        while (list == forest.burningIndexes)
+        {
+            Engine.Step(0.1f);
+        }
+        IEnumerable<TreeData> lit = forest.burningIndexes.TakeLast(forest.burningCountHistory.Last()).Select(t => forest.forestArray[t.i, t.j]);
+        Assert.All(lit, tree => Assert.Contains(stillBurning, b => Vector3.Distance(b.localPosition, tree.localPosition) <= 10));
     }
 
     [Fact]

@@ -30,10 +30,10 @@ static class Scene
         return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
     }
 
-    /// <summary>The start's burning patch: after the first step, its new trees stand behind it.</summary>
+    /// <summary>The start's burning patch: the first entries of the list and of its history.</summary>
     public static List<TreeIndexes> StartPatch(ForestDataGenerator forest)
     {
-        return forest.burningIndexes.Take(forest.burningIndexes.Count - forest.burningCountHistory[0]).ToList();
+        return forest.burningIndexes.Take(forest.burningCountHistory[0]).ToList();
     }
 
     public static int Count(ForestDataGenerator forest, TreeState state)

@@ -19,6 +19,8 @@ public class UiTests
         Assert.True(edm.dataMesh_1.activeSelf);
         Assert.Equal(243, texture.width);
         Assert.Equal(scene.temperature.gradient.Evaluate(Mathf.Clamp01(map[100, 140] - edm.TG.falloffMap[100, 140])), texture.GetPixel(100, 140));
+        Engine.Step(0.1f);
+        Assert.False(texture);
         edm.humidityToggle.isOn = true;
         Assert.False(edm.temperatureToggle.isOn);
         edm.humidityToggle.isOn = false;
