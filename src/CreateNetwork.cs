@@ -101,7 +101,6 @@ public class CreateNetwork : MonoBehaviour
             LineRenderer lr = pointerLines[i].GetComponent<LineRenderer>();
             lr.SetPosition(0, position);
             lr.SetPosition(1, position+Vector3.down*50);
-            int count = 0;
             // This is a fresh array each frame. Neighbours beyond distanceThreshold leave their
             // slot null, so consumers must expect null entries.
             nodes[i].closestNodes = new Node[closestCount];
@@ -128,7 +127,6 @@ public class CreateNetwork : MonoBehaviour
                         l.SetPosition(0, start + Vector3.up * 200);
                         l.SetPosition(1, end + Vector3.up * 200);
                         nodes[i].closestNodes[j] = nodes[closestNum.ElementAt(j).Key];
-                        count++;
                     }
                     else
                     {

@@ -39,7 +39,6 @@ public class EnvDataGenerator : MonoBehaviour
         
         if (update)
         {
-            Vector3 shiftDirection = wind.mainWindCurrentDir;
             // The origin moves against the wind, so the pattern appears to travel along the wind
             // direction.
             envNoise.ShiftField(-wind.mainWindCurrentDir);

@@ -158,13 +158,11 @@ public class ForestDataGenerator : MonoBehaviour
         int startI = sortedTrees.ElementAt(0).Key.i;
         int startJ = sortedTrees.ElementAt(0).Key.j;
 
-        burningIndexes = new List<TreeIndexes>();
-
         burningIndexes = BurnNNeighbourIndexes(2, startI, startJ, true);
 
         // A start spot with fewer than 15 living trees around it in the 5 x 5 block is swapped for
         // the next-best candidate. If none has more than 15, the last candidate tried is kept.
-        if (burningIndexes.Count < 15f)
+        if (burningIndexes.Count < 15)
         {
             foreach (KeyValuePair<TreeIndexes, float> pair in sortedTrees)
             {
@@ -233,7 +231,6 @@ public class ForestDataGenerator : MonoBehaviour
             closestTree = GetLocationOfClosestTreeBFS(location, TreeState.existing);
             CastRayN(closestTree.indexes.i, closestTree.indexes.j, Color.blue, 2);
             distanceToCity = Vector3.Distance(new Vector3(closestTree.localPosition.x, 5, closestTree.localPosition.z), CG.currentCityLocation);
-            burningIndexes = new List<TreeIndexes>();
             burningIndexes = BurnNNeighbourIndexesBFS(closestTree.indexes.i, closestTree.indexes.j, burnTreeCount);
         }
 
@@ -279,7 +276,6 @@ public class ForestDataGenerator : MonoBehaviour
         int i = Mathf.Clamp(Mathf.FloorToInt(Remap(location.x, -halfSize, halfSize, 0, treeCountX - 1)),0,treeCountX - 1);
         int j = Mathf.Clamp(Mathf.FloorToInt(Remap(location.z, -halfSize, halfSize, 0, treeCountY - 1)), 0, treeCountY - 1);
 
-        wateredIndexes = new List<TreeIndexes>();
         // Ten layers make a 21 x 21 block, further cut down to a circle of radius 30 around the
         // impact point.
         wateredIndexes = WaterNNeighbourIndexes(10, i, j, location);
@@ -801,8 +797,6 @@ public class ForestDataGenerator : MonoBehaviour
 
     public void DisplayForest()
     {
-        Material material = mat;
-
         GameObject gameObject = new GameObject("Particle System");
 
 
@@ -811,7 +805,7 @@ public class ForestDataGenerator : MonoBehaviour
         ParticleSystemRenderer psr = gameObject.GetComponent<ParticleSystemRenderer>();
         psr.renderMode = ParticleSystemRenderMode.Mesh;
         psr.SetMeshes(new Mesh[] { mesh });
-        psr.material = material;
+        psr.material = mat;
         psr.enableGPUInstancing = false;
 
 
