@@ -216,17 +216,17 @@ public class CreateNetwork : MonoBehaviour
     }
     private GameObject DrawSphere(Vector3 location)
     {
-        GameObject circle = GameObject.CreatePrimitive(PrimitiveType.Sphere);
+        GameObject sphere = GameObject.CreatePrimitive(PrimitiveType.Sphere);
         // The collider is removed so the marker does not take part in physics or raycasts.
-        Destroy(circle.GetComponent<SphereCollider>());
-        circle.transform.position = location;
-        circle.transform.localScale = Vector3.one * 20;
-        Renderer renderer = circle.GetComponent<Renderer>();
+        Destroy(sphere.GetComponent<SphereCollider>());
+        sphere.transform.position = location;
+        sphere.transform.localScale = Vector3.one * 20;
+        Renderer renderer = sphere.GetComponent<Renderer>();
         renderer.material = mat;
         renderer.sortingOrder = 2;
-        circle.transform.parent = objectContainer.transform;
-        circle.layer = 5;
-        return circle;
+        sphere.transform.parent = objectContainer.transform;
+        sphere.layer = 5;
+        return sphere;
     }
 
     private GameObject DrawLine(Vector3 start, Vector3 end, float lineWidthStart = 1, float lineWidthEnd = 1)

@@ -797,12 +797,12 @@ public class ForestDataGenerator : MonoBehaviour
 
     public void DisplayForest()
     {
-        GameObject gameObject = new GameObject("Particle System");
+        GameObject particleSystemObject = new GameObject("Particle System");
 
 
-        gameObject.transform.parent = transform;
-        system = gameObject.AddComponent<ParticleSystem>();
-        ParticleSystemRenderer psr = gameObject.GetComponent<ParticleSystemRenderer>();
+        particleSystemObject.transform.parent = transform;
+        system = particleSystemObject.AddComponent<ParticleSystem>();
+        ParticleSystemRenderer psr = particleSystemObject.GetComponent<ParticleSystemRenderer>();
         psr.renderMode = ParticleSystemRenderMode.Mesh;
         psr.SetMeshes(new Mesh[] { mesh });
         psr.material = mat;
